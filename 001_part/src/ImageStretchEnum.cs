@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum ImageStretchEnum {
+	None,
+	FitWidth,
+	FitHeight,
+	FitWidthAndHeight
+}
