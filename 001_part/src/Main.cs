@@ -977,7 +977,7 @@ public class Main : MonoBehaviour {
 			stoneZoomSprite.frameNumber = stoneMatrix[(int)_posPressed].sprite.frameNumber;
 			// A second click on a horizontal or vertical neighbour of the selected cell tries a
 			// swap. Any other click moves the selection.
-			if (stoneOverlayNumber != -1 && (_posPressed == stoneOverlayNumber+1 || _posPressed == stoneOverlayNumber-1 || _posPressed == stoneOverlayNumber+8 || _posPressed == stoneOverlayNumber-8)) {
+			if (stoneOverlayNumber != -1 && ((_posPressed == stoneOverlayNumber+1 || _posPressed == stoneOverlayNumber-1) && (int)_posPressed / 8 == stoneOverlayNumber / 8 || _posPressed == stoneOverlayNumber+8 || _posPressed == stoneOverlayNumber-8)) {
 				// The swap is made in the matrix first so CheckMatch sees the new colours. The
 				// pressed cell is tested first, then the selected one; userMatchPos marks which
 				// group counts as the player's own match.

@@ -154,3 +154,69 @@ public class ChartBoostID
 	public string appID;
 	public string appSignature;
 }
+
+/// <summary>
+/// Base of the interstitial ad networks: the ad IDs it serves, the one shown automatically, and
+/// the object told when an ad is dismissed.
+/// </summary>
+public abstract class Interstitial : MonoBehaviour
+{
+	public string[] viewsIDs;
+	public GameObject listener;
+	[HideInInspector]
+	public string autodisplayID;
+
+	/// <summary>
+	/// Index of the ID in viewsIDs, or -1.
+	/// </summary>
+	public int getIndexOf(string ID)
+	{
+		return viewsIDs == null ? -1 : Array.IndexOf(viewsIDs, ID);
+	}
+
+	/// <summary>
+	/// Takes the INTERSTITIAL_ID values as viewsIDs.
+	/// </summary>
+	public void setInterstitials(KeyValuePair[] keys)
+	{
+		List<string> ids = new List<string>();
+		foreach (KeyValuePair key in keys)
+		{
+			if (key.Key == InterstitialEnum.INTERSTITIAL_ID) { ids.Add(key.Value); }
+		}
+		viewsIDs = ids.ToArray();
+	}
+
+	public void SetAutodisplayID(string ID)
+	{
+		autodisplayID = ID;
+	}
+
+	public abstract bool Loaded(string ID);
+	public abstract void Initialize();
+	public abstract void Cache(string ID);
+
+	public virtual void Show(string ID)
+	{
+	}
+
+	/// <summary>
+	/// A dismissed ad is cached again, so the next one is ready.
+	/// </summary>
+	protected virtual void dismissInterstitial(string ID)
+	{
+		Cache(ID);
+	}
+
+	protected void reloadInterstitial(string ID)
+	{
+		Cache(ID);
+	}
+}
+
+[System.Serializable]
+public class KeyValuePair
+{
+	public InterstitialEnum Key;
+	public string Value;
+}

@@ -93,6 +93,7 @@ public class SpriteData : MonoBehaviour {
 		if(anim.name != playingAnimName) playingFrames = anim.GetFrames();
 		// Set internals
 		playingAnimName = anim.name;
+		playingAnimNumber = number;
 		playing = true;
 		// Sets the playing data from the animation
 		duration = anim.duration;

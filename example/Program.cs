@@ -1,0 +1,146 @@
+// The start: plays the engine's part for one scene and reads a player's commands from standard input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+static class Program
+{
+	const float Frame = 1 / 30f;
+	static int ads, scores, urls;
+	static string alert;
+
+	static int Main(string[] args)
+	{
+		string scene = args.Length > 0 ? args[0] : "menu";
+		if (scene != "menu" && scene != "game" && scene != "sprites")
+		{
+			Console.Error.WriteLine("usage: example menu|game|sprites  (commands on standard input: wait S, tap ID, tap X Y, answer LABEL, show)");
+			return 2;
+		}
+		Host.SetScreen(800, 480);
+		Host.SceneBuilder = level => { Console.WriteLine("scene " + level); Scenes.Build(level); };
+		Host.LoadLevel(scene);
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) continue;
+			int x, y;
+			switch (words[0])
+			{
+			case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+			case "tap":
+				if (words.Length == 3 && int.TryParse(words[1], out x) && int.TryParse(words[2], out y)) TapCell(x, y);
+				else TapButton(words[1]);
+				break;
+			case "answer": Answer(string.Join(" ", words.Skip(1))); break;
+			case "show": Show(); break;
+			default: Console.WriteLine("unknown command: " + words[0]); break;
+			}
+		}
+		return 0;
+	}
+
+	static void Run(float seconds)
+	{
+		for (float t = 0; t < seconds - 1e-4f; t += Frame)
+		{
+			Host.Step(Frame);
+			Report();
+		}
+	}
+
+	/// <summary>Prints what the services were asked to do; a shown ad is closed, as a player would.</summary>
+	static void Report()
+	{
+		string open = EtceteraAndroid.alertButtons == null ? null : EtceteraAndroid.alertTitle + " / " + EtceteraAndroid.alertMessage.Replace("\n", " ") + " [" + string.Join("] [", EtceteraAndroid.alertButtons) + "]";
+		if (open != null && open != alert) Console.WriteLine("alert " + open);
+		alert = open;
+		for (; ads < ChartBoostAndroid.shown.Count; ads++)
+		{
+			Console.WriteLine("ad shown " + ChartBoostAndroid.shown[ads]);
+			ChartBoostAndroidManager.didFinishInterstitial(ChartBoostAndroid.shown[ads]);
+		}
+		for (; scores < HeyzapLib.scores.Count; scores++) Console.WriteLine("score submitted " + HeyzapLib.scores[scores][1]);
+		for (; urls < Host.OpenedUrls.Count; urls++) Console.WriteLine("address opened " + Host.OpenedUrls[urls]);
+	}
+
+	static Vector3 ToScreen(Vector3 world)
+	{
+		Vector3 v = Camera.main.WorldToViewportPoint(world);
+		return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
+	}
+
+	static void Tap(Vector3 world)
+	{
+		Vector3 p = ToScreen(world);
+		Host.Press(p.x, p.y);
+		Run(0.1f);
+		Host.Release(p.x, p.y);
+		Run(0.1f);
+	}
+
+	static void TapButton(string id)
+	{
+		OnMouseEvents button = UnityEngine.Object.FindObjectsOfType(typeof(OnMouseEvents)).Cast<OnMouseEvents>().FirstOrDefault(b => b.id == id);
+		if (button == null) Console.WriteLine("no button " + id);
+		else Tap(button.transform.position);
+	}
+
+	static void TapCell(int x, int y)
+	{
+		Main main = (Main)UnityEngine.Object.FindObjectOfType(typeof(Main));
+		if (main == null) { Console.WriteLine("no board"); return; }
+		Tap(GameObject.FindWithTag("FirstStone").transform.position + new Vector3(x * main.stoneShiftX, -y * main.stoneShiftY, 0));
+	}
+
+	static void Answer(string label)
+	{
+		if (EtceteraAndroid.alertButtons == null || !EtceteraAndroid.alertButtons.Contains(label)) { Console.WriteLine("no alert button " + label); return; }
+		EtceteraAndroidManager.alertButtonClicked(label);
+		Run(Frame);
+	}
+
+	static void Show()
+	{
+		Console.WriteLine("scene: " + Application.loadedLevelName);
+		Main main = (Main)UnityEngine.Object.FindObjectOfType(typeof(Main));
+		if (main != null)
+		{
+			foreach (string row in Board.Rows(main)) Console.WriteLine("  " + row);
+			int selected = Scenes.Field<int>(main, "stoneOverlayNumber");
+			Console.WriteLine("selection: " + (selected < 0 ? "none" : (selected % 8) + " " + (selected / 8)));
+			Console.WriteLine("score: " + global::Main.score + "  moves: " + main.counterText.text + "  level: " + (global::Main.level + 1)
+				+ "  time used: " + Math.Max(0, Scenes.Field<float>(main, "barScale")).ToString("0.00", CultureInfo.InvariantCulture));
+		}
+		Console.WriteLine("stars: " + Collector.Get() + "  alert: " + (alert ?? "none") + "  ads shown: " + ads + "  scores submitted: " + scores + "  addresses opened: " + urls);
+		foreach (Tile tile in UnityEngine.Object.FindObjectsOfType(typeof(Tile)))
+			Console.WriteLine("tile vertices: " + string.Join(" ", ((MeshFilter)tile.GetComponent(typeof(MeshFilter))).sharedMesh.vertices.Take(3)));
+		foreach (Sprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(Sprite)))
+		{
+			Mesh mesh = ((MeshFilter)sprite.GetComponent(typeof(MeshFilter))).sharedMesh;
+			Console.WriteLine("sprite mesh: " + mesh.vertices.Length + " vertices, " + mesh.triangles.Length / 3 + " triangles");
+		}
+		foreach (SpriteData data in UnityEngine.Object.FindObjectsOfType(typeof(SpriteData)))
+			if (data.isPlaying) Console.WriteLine("animation frame: " + data.frameNumber);
+	}
+}
+
+/// <summary>Reads the board from Main's stone matrix: a digit a stone's colour, '.' an empty cell.</summary>
+public static class Board
+{
+	public static int[] Cells(Main main)
+	{
+		Stone[] stones = Scenes.Field<Stone[]>(main, "stoneMatrix");
+		bool[] enabled = Scenes.Field<bool[]>(main, "stoneMatrixEnabled");
+		return Enumerable.Range(0, 64).Select(i => enabled[i] ? stones[i].sprite.frameNumber : -1).ToArray();
+	}
+
+	public static IEnumerable<string> Rows(Main main)
+	{
+		int[] cells = Cells(main);
+		return Enumerable.Range(0, 8).Select(y => string.Concat(cells.Skip(y * 8).Take(8).Select(c => c < 0 ? "." : c.ToString())));
+	}
+}
