@@ -67,33 +67,17 @@ static class Program
 		for (; urls < Host.OpenedUrls.Count; urls++) Console.WriteLine("address opened " + Host.OpenedUrls[urls]);
 	}
 
-	static Vector3 ToScreen(Vector3 world)
-	{
-		Vector3 v = Camera.main.WorldToViewportPoint(world);
-		return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
-	}
-
-	static void Tap(Vector3 world)
-	{
-		Vector3 p = ToScreen(world);
-		Host.Press(p.x, p.y);
-		Run(0.1f);
-		Host.Release(p.x, p.y);
-		Run(0.1f);
-	}
-
 	static void TapButton(string id)
 	{
-		OnMouseEvents button = UnityEngine.Object.FindObjectsOfType(typeof(OnMouseEvents)).Cast<OnMouseEvents>().FirstOrDefault(b => b.id == id);
+		OnMouseEvents button = Player.Button(id);
 		if (button == null) Console.WriteLine("no button " + id);
-		else Tap(button.transform.position);
+		else Player.Tap(button.transform.position, Run);
 	}
 
 	static void TapCell(int x, int y)
 	{
-		Main main = (Main)UnityEngine.Object.FindObjectOfType(typeof(Main));
-		if (main == null) { Console.WriteLine("no board"); return; }
-		Tap(GameObject.FindWithTag("FirstStone").transform.position + new Vector3(x * main.stoneShiftX, -y * main.stoneShiftY, 0));
+		if (UnityEngine.Object.FindObjectOfType(typeof(Main)) == null) Console.WriteLine("no board");
+		else Player.Tap(Player.Cell(x, y), Run);
 	}
 
 	static void Answer(string label)
@@ -125,6 +109,38 @@ static class Program
 		}
 		foreach (SpriteData data in UnityEngine.Object.FindObjectsOfType(typeof(SpriteData)))
 			if (data.isPlaying) Console.WriteLine("animation frame: " + data.frameNumber);
+	}
+}
+
+/// <summary>What a player does with the mouse.</summary>
+public static class Player
+{
+	public static OnMouseEvents Button(string id)
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(OnMouseEvents)).Cast<OnMouseEvents>().FirstOrDefault(b => b.id == id);
+	}
+
+	/// <summary>The world position of the board cell at column x, row y.</summary>
+	public static Vector3 Cell(int x, int y)
+	{
+		Main main = (Main)UnityEngine.Object.FindObjectOfType(typeof(Main));
+		return GameObject.FindWithTag("FirstStone").transform.position + new Vector3(x * main.stoneShiftX, -y * main.stoneShiftY, 0);
+	}
+
+	public static Vector3 ToScreen(Vector3 world)
+	{
+		Vector3 v = Camera.main.WorldToViewportPoint(world);
+		return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
+	}
+
+	/// <summary>Presses and releases the mouse there, running frames for 0.1 s after each.</summary>
+	public static void Tap(Vector3 world, Action<float> run)
+	{
+		Vector3 p = ToScreen(world);
+		Host.Press(p.x, p.y);
+		run(0.1f);
+		Host.Release(p.x, p.y);
+		run(0.1f);
 	}
 }
 
