@@ -42,7 +42,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static string GetString(string key, string defaultValue = "") { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static void SetString(string key, string value) { values[key] = value; }
 		public static void Save() { }
 		public static void DeleteAll() { values.Clear(); }
 	}
