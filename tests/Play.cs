@@ -69,6 +69,5 @@ class Recorder : MonoBehaviour
 {
 	public readonly System.Collections.Generic.List<string> heard = new System.Collections.Generic.List<string>();
 	void OpenDoor(bool animate) { heard.Add("OpenDoor"); }
-	void CloseDoor(bool animate) { heard.Add("CloseDoor"); }
 	void OnDismissChartBoost() { heard.Add("OnDismissChartBoost"); }
 }
