@@ -4,8 +4,8 @@ using Xunit;
 
 public class BoardTests
 {
-	static int Moves(Main main) { return Play.Get<int>(main, "counter"); }
-	static int Selection(Main main) { return Play.Get<int>(main, "stoneOverlayNumber"); }
+	static int Moves(Main main) { return Scenes.Field<int>(main, "counter"); }
+	static int Selection(Main main) { return Scenes.Field<int>(main, "stoneOverlayNumber"); }
 
 	[Fact]
 	public void StartBoardHasNoLineAndASwapThatMatchesScoresAndRefills()
@@ -30,7 +30,7 @@ public class BoardTests
 		int[] cells = Board.Cells(main);
 		Assert.DoesNotContain(-1, cells);
 		Assert.Equal(2, cells[8 + 2]);
-		Assert.Equal(-1, Play.Get<int>(main, "freeStonesPos"));
+		Assert.Equal(-1, Scenes.Field<int>(main, "freeStonesPos"));
 	}
 
 	[Fact]
@@ -95,7 +95,7 @@ public class BoardTests
 	{
 		Main main = Play.Game();
 		Play.Board(main);
-		Stone[] stones = Play.Get<Stone[]>(main, "stoneMatrix");
+		Stone[] stones = Scenes.Field<Stone[]>(main, "stoneMatrix");
 		foreach (int cell in same.Concat(new[] { pos })) stones[cell].sprite.frameNumber = 6;
 		Assert.Equal(code, (int)Play.Call(main, "CheckMatch", pos));
 	}
@@ -148,9 +148,9 @@ public class BoardTests
 	{
 		Main main = Play.Game();
 		ChartBoostAndroidManager.didFinishInterstitial("Default");
-		float used = Play.Get<float>(main, "barScale");
+		float used = Scenes.Field<float>(main, "barScale");
 		Play.Run(1);
-		Assert.Equal(used + 0.011f, Play.Get<float>(main, "barScale"), 3);
+		Assert.Equal(used + 0.011f, Scenes.Field<float>(main, "barScale"), 3);
 		Assert.False(main.gameoverWarning);
 		Play.Set(main, "barScale", 0.95f);
 		Play.Run(0.1f);
@@ -182,7 +182,7 @@ public class BoardTests
 		Play.Run(8);
 		Assert.Equal(starsLeft, Collector.Get());
 		Assert.Equal(goesOn, Application.loadedLevelName == "game");
-		Assert.Equal(goesOn, Play.Get<float>(main, "barScale") < 0.1f);
+		Assert.Equal(goesOn, Scenes.Field<float>(main, "barScale") < 0.1f);
 		Assert.Equal(goesOn ? 0 : 1, HeyzapLib.scores.Count);
 	}
 
@@ -191,13 +191,13 @@ public class BoardTests
 	{
 		Main main = Play.Game();
 		int[] before = Board.Cells(main);
-		float used = Play.Get<float>(main, "barScale");
+		float used = Scenes.Field<float>(main, "barScale");
 		Play.Tap("reset");
 		Play.Run(1);
 		int[] after = Board.Cells(main);
 		Assert.NotEqual(before, after);
 		Assert.False(Play.HasLine(after));
-		Assert.True(Play.Get<float>(main, "barScale") - used > 0.011f * 1.2f + 0.01f);
+		Assert.True(Scenes.Field<float>(main, "barScale") - used > 0.011f * 1.2f + 0.01f);
 	}
 
 	[Fact]
@@ -208,15 +208,15 @@ public class BoardTests
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(main.pauseControl.activeSelf);
 		Assert.False(main.bottomButtons.activeSelf);
-		float used = Play.Get<float>(main, "barScale");
+		float used = Scenes.Field<float>(main, "barScale");
 		Play.Run(2);
-		Assert.Equal(used, Play.Get<float>(main, "barScale"));
+		Assert.Equal(used, Scenes.Field<float>(main, "barScale"));
 		Play.Tap("resume");
 		Assert.Equal(1, Time.timeScale);
 		Assert.False(main.pauseControl.activeSelf);
 		Assert.True(main.bottomButtons.activeSelf);
 		Play.Run(1);
-		Assert.True(Play.Get<float>(main, "barScale") > used);
+		Assert.True(Scenes.Field<float>(main, "barScale") > used);
 		Play.Tap("pause");
 		Play.Tap("exit");
 		Assert.Equal(1, Time.timeScale);

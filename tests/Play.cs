@@ -39,7 +39,6 @@ static class Play
 
 	public static Main Main { get { return (Main)Object.FindObjectOfType(typeof(Main)); } }
 
-	public static T Get<T>(object target, string field) { return (T)Field(target, field).GetValue(target is System.Type ? null : target); }
 	public static void Set(object target, string field, object value) { Field(target, field).SetValue(target is System.Type ? null : target, value); }
 	public static object Call(object target, string method, params object[] args) { return target.GetType().GetMethod(method, Any).Invoke(target, args); }
 	static FieldInfo Field(object target, string field) { return (target as System.Type ?? target.GetType()).GetField(field, Any); }
@@ -47,7 +46,7 @@ static class Play
 	/// <summary>Colours the board: (x + 2y) % 7, no line anywhere, then the given cells (x, y, colour).</summary>
 	public static void Board(Main main, params int[] cells)
 	{
-		Stone[] stones = Get<Stone[]>(main, "stoneMatrix");
+		Stone[] stones = Scenes.Field<Stone[]>(main, "stoneMatrix");
 		for (int i = 0; i < 64; i++) stones[i].sprite.frameNumber = (i % 8 + 2 * (i / 8)) % 7;
 		for (int i = 0; i < cells.Length; i += 3) stones[cells[i + 1] * 8 + cells[i]].sprite.frameNumber = cells[i + 2];
 	}

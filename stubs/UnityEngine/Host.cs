@@ -110,10 +110,13 @@ namespace UnityEngine
 			HeyzapLib.Reset();
 		}
 
-		static IEnumerable<MonoBehaviour> Live()
+		/// <summary>The live components of that type on active objects.</summary>
+		internal static List<Component> Active(Type type)
 		{
-			return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => !b.destroyed).ToList();
+			return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToList();
 		}
+
+		static IEnumerable<MonoBehaviour> Live() { return Active(typeof(MonoBehaviour)).Cast<MonoBehaviour>(); }
 
 		static void Each(string method)
 		{
@@ -157,15 +160,12 @@ namespace UnityEngine
 			obj.destroyed = true;
 		}
 
-		static IEnumerable<Collider> Colliders()
-		{
-			return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled && !c.destroyed).ToList();
-		}
+		static List<Collider> Colliders() { return Active(typeof(Collider)).Cast<Collider>().Where(c => c.enabled).ToList(); }
 
 		static void Triggers()
 		{
 			var now = new HashSet<(Collider, Collider)>();
-			var all = Colliders().ToList();
+			var all = Colliders();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{

@@ -42,13 +42,14 @@ namespace UnityEngine
 		}
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static Object[] FindObjectsOfType(Type type)
+		public static Object[] FindObjectsOfType(Type type) { return (Object[])Typed(type, Host.Active(type)); }
+
+		/// <summary>An array of the given element type, as the engine returns found objects.</summary>
+		internal static Array Typed(Type type, List<Component> found)
 		{
-			var found = Host.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-				.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToList();
 			Array result = Array.CreateInstance(type, found.Count);
 			for (int i = 0; i < found.Count; i++) result.SetValue(found[i], i);
-			return (Object[])result;
+			return result;
 		}
 	}
 
@@ -101,13 +102,7 @@ namespace UnityEngine
 		}
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
-		public Component[] GetComponents(Type type)
-		{
-			var found = components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToList();
-			Array result = Array.CreateInstance(type, found.Count);
-			for (int i = 0; i < found.Count; i++) result.SetValue(found[i], i);
-			return (Component[])result;
-		}
+		public Component[] GetComponents(Type type) { return (Component[])Typed(type, components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToList()); }
 		public Component GetComponentInChildren(Type type)
 		{
 			return GetComponent(type) ?? transform.children.Select(t => t.gameObject.GetComponentInChildren(type)).FirstOrDefault(c => c != null);
