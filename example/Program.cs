@@ -8,7 +8,8 @@ using UnityEngine;
 static class Program
 {
 	const float Frame = 1 / 30f;
-	static int ads, scores, urls;
+	const string Usage = "usage: example menu|game|sprites  (commands on standard input: wait S, tap ID, tap X Y, answer LABEL, show)";
+	static int ads, scores, urls, leaderboards, checkins;
 	static string alert;
 
 	static int Main(string[] args)
@@ -16,7 +17,7 @@ static class Program
 		string scene = args.Length > 0 ? args[0] : "menu";
 		if (scene != "menu" && scene != "game" && scene != "sprites")
 		{
-			Console.Error.WriteLine("usage: example menu|game|sprites  (commands on standard input: wait S, tap ID, tap X Y, answer LABEL, show)");
+			Console.Error.WriteLine(Usage);
 			return 2;
 		}
 		Host.SetScreen(800, 480);
@@ -28,14 +29,22 @@ static class Program
 			string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) continue;
 			int x, y;
+			float seconds;
 			switch (words[0])
 			{
-			case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+			case "wait":
+				if (words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) Run(seconds);
+				else Console.WriteLine(Usage);
+				break;
 			case "tap":
 				if (words.Length == 3 && int.TryParse(words[1], out x) && int.TryParse(words[2], out y)) TapCell(x, y);
-				else TapButton(words[1]);
+				else if (words.Length == 2) TapButton(words[1]);
+				else Console.WriteLine(Usage);
 				break;
-			case "answer": Answer(string.Join(" ", words.Skip(1))); break;
+			case "answer":
+				if (words.Length > 1) Answer(string.Join(" ", words.Skip(1)));
+				else Console.WriteLine(Usage);
+				break;
 			case "show": Show(); break;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
 			}
@@ -65,6 +74,8 @@ static class Program
 		}
 		for (; scores < HeyzapLib.scores.Count; scores++) Console.WriteLine("score submitted " + HeyzapLib.scores[scores][1]);
 		for (; urls < Host.OpenedUrls.Count; urls++) Console.WriteLine("address opened " + Host.OpenedUrls[urls]);
+		for (; leaderboards < HeyzapLib.leaderboardsShown; leaderboards++) Console.WriteLine("leaderboards shown");
+		for (; checkins < HeyzapLib.checkinPrompts; checkins++) Console.WriteLine("check-in prompted");
 	}
 
 	static void TapButton(string id)
@@ -99,7 +110,9 @@ static class Program
 			Console.WriteLine("score: " + global::Main.score + "  moves: " + main.counterText.text + "  level: " + (global::Main.level + 1)
 				+ "  time used: " + Math.Max(0, Scenes.Field<float>(main, "barScale")).ToString("0.00", CultureInfo.InvariantCulture));
 		}
-		Console.WriteLine("stars: " + Collector.Get() + "  alert: " + (alert ?? "none") + "  ads shown: " + ads + "  scores submitted: " + scores + "  addresses opened: " + urls);
+		MoreGamesPanel panel = (MoreGamesPanel)UnityEngine.Object.FindObjectOfType(typeof(MoreGamesPanel));
+		Console.WriteLine("stars: " + Collector.Get() + "  alert: " + (alert ?? "none") + "  ads shown: " + ads + "  scores submitted: " + scores + "  addresses opened: " + urls
+			+ (panel == null ? "" : "  more games: " + (panel.showing ? "shown" : "hidden")));
 		foreach (Tile tile in UnityEngine.Object.FindObjectsOfType(typeof(Tile)))
 			Console.WriteLine("tile vertices: " + string.Join(" ", ((MeshFilter)tile.GetComponent(typeof(MeshFilter))).sharedMesh.vertices.Take(3)));
 		foreach (Sprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(Sprite)))
