@@ -68,6 +68,12 @@ public class BoardTests
 		Assert.True(Play.Labelled("Combo x2"));
 		Assert.Equal(14, Moves(main));
 		Assert.Equal(64, Object.FindObjectsOfType(typeof(SpriteData)).Cast<SpriteData>().Count(s => s.transform.parent.name == "Stones" && s.Visible()));
+
+		// Six separate lines of 4s (columns 0-2 and 4-6 of rows 0, 3 and 6) in one scan score each.
+		Play.Board(main, Enumerable.Range(0, 18).SelectMany(i => new[] { i % 6 + i % 6 / 3, i / 6 * 3, 4 }).ToArray());
+		Play.Set(main, "matrixRescan", true);
+		Play.Run(0.1f);
+		Assert.Equal(80, Main.score);
 	}
 
 	[Theory]

@@ -84,7 +84,7 @@ public class ButtonControl : MonoBehaviour
 
 	void OnTriggerExit (Collider other)
 	{
-		if (hide)
+		if (hide && other.name == "Touch")
 			return;
 
 		if (other.name == "Touch")

@@ -765,9 +765,9 @@ public class Main : MonoBehaviour {
 				}
 				
 				// Several cells point to the same MatchStones object, so this keeps each group
-				// once. At most 5 distinct groups are kept per scan.
+				// once.
 				int _matchNext = 0;
-				MatchStones[] _matchs = new MatchStones[5];
+				MatchStones[] _matchs = new MatchStones[matrix.Length];
 				foreach (MatchStones _match in matrix) {
 					if (_match == null || _match.count == 0)
 						continue;
@@ -1123,12 +1123,12 @@ public class Main : MonoBehaviour {
 
 		switch(frame)
 		{
-		case 0: spriteFont.text = "Go!"; break;
+		case 0: spriteFont.text = "Start"; break;
 		case 1: spriteFont.text = "2"; break;
 
 		case 2: spriteFont.text = "1"; break;
 
-		case 3: spriteFont.text = "Start"; break;
+		case 3: spriteFont.text = "Go!"; break;
 
 		case 4: spriteFont.text = "+10"; break;
 		case 5: spriteFont.text = "+20"; break;

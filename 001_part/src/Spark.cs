@@ -36,6 +36,7 @@ public class Spark : MonoBehaviour {
 				lerp = 0;
 				// Disabling stops Update until Blink turns it on again.
 				if (Time.time > timer) enabled = false;
+				else scalingUp = true;
 			}
 		}
 		trans.localScale = Vector3.Lerp(Vector3.zero, new Vector3(0.12f, 1.0f, 0.12f), lerp);
