@@ -122,6 +122,16 @@ public class ToolkitTests
 		Play.Run(0.1f);
 		Assert.Null(tile.GetComponent(typeof(DisturbSettings)));
 		Assert.Equal(3, ((RippleSettings)tile.GetComponent(typeof(RippleSettings))).amplitude);
+
+		// A tile loaded with its material and mesh already set builds no plane in Awake.
+		GameObject saved = new GameObject("Saved");
+		saved.SetActive(false);
+		Add<MeshRenderer>(saved).sharedMaterial = tile.defaultMaterial;
+		Mesh savedMesh = Add<MeshFilter>(saved).sharedMesh = new Mesh();
+		Add<Tile>(saved).deformation = DFXMode.Ripple;
+		saved.SetActive(true);
+		Play.Run(0.1f);
+		Assert.Equal(121, savedMesh.vertices.Length);
 	}
 
 	[Fact]

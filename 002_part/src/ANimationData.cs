@@ -92,15 +92,15 @@ public class AnimationData
 		{
 			frame.repeat = Mathf.Max(frame.repeat, 1);
 			
+			// Keeps the selection a valid index into tFrames before it is read below.
+			frame.frame = Mathf.Clamp(frame.frame, 0, tFrames.Length - 1);
+			
 			if (!frame.tInitialized)
 			{
 				frame.tFrame = frame.frame;
 				frame.name = tFrames[frame.tFrame].name;
 				frame.tInitialized = true;
 			}
-			
-			// Keeps the selection a valid index into tFrames before it is read below.
-			frame.frame = Mathf.Clamp(frame.frame, 0, tFrames.Length - 1);
 			
 			var data = tFrames[frame.frame];
 			

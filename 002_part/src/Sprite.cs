@@ -202,9 +202,9 @@ public class Sprite : Object2D {
 		// The child's local offset is scaled by 50 and its z component is added to vertex y, so a
 		// local position of (0.1, 0, 0.2) shifts every vertex by (5, 10).
 		Vector3 locPos= marioMeshFilter.transform.localPosition*50;
-		Vector3[] marioVertices = marioMeshFilter.mesh.vertices;
-		Vector2[] marioUVs = marioMeshFilter.mesh.uv;
-		int[] marioTriangles =  marioMeshFilter.mesh.triangles;
+		Vector3[] marioVertices = marioMeshFilter.sharedMesh.vertices;
+		Vector2[] marioUVs = marioMeshFilter.sharedMesh.uv;
+		int[] marioTriangles =  marioMeshFilter.sharedMesh.triangles;
 		DestroyImmediate (marioColliderFile);
 		
 		Mesh mesh = new Mesh();

@@ -70,6 +70,7 @@ public class Tile : Object2D
 		tFilter = gameObject.GetComponent(typeof(MeshFilter)) as MeshFilter;
 		tRenderer = gameObject.GetComponent(typeof(MeshRenderer)) as MeshRenderer;
 		CreateMatrix();
+		_deform = new Vector2[(tWidth + 1) * (tHeight + 1)];
 	}
 
 	// Update is called once per frame
