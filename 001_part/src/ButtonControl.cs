@@ -18,14 +18,14 @@ public class ButtonControl : MonoBehaviour
 
 		// Expects sibling children named "Button" and "Overlay" under the parent; a missing one
 		// throws here.
-		renderer = (MeshRenderer)((Transform)transform.parent.Find("Button")).GetComponentInChildren(typeof(MeshRenderer));
+		renderer = (MeshRenderer)transform.parent.Find("Button").GetComponentInChildren(typeof(MeshRenderer));
 		_buttonMaterial = renderer.sharedMaterial;
 		// Each button gets its own material copy so fading one does not change every button
 		// sharing the original.
 		buttonMaterial = (Material)Instantiate(_buttonMaterial);
 		renderer.sharedMaterial = buttonMaterial;
 
-		renderer = (MeshRenderer)((Transform)transform.parent.Find("Overlay")).GetComponentInChildren(typeof(MeshRenderer));
+		renderer = (MeshRenderer)transform.parent.Find("Overlay").GetComponentInChildren(typeof(MeshRenderer));
 		_overlayMaterial = renderer.sharedMaterial;
 		overlayMaterial = (Material)Instantiate(_overlayMaterial);
 		renderer.sharedMaterial = overlayMaterial;

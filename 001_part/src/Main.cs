@@ -216,8 +216,8 @@ public class Main : MonoBehaviour {
     {
 		// Slot 0 is the scene label itself and slots 1-4 are clones, giving the five labels
 		// GetNextMessage cycles through.
-		messages = new exSpriteFont[5];
-		for (int _i = 1; _i < 5; _i++) {
+		messages = new exSpriteFont[MAX_MSG_INSTANCES];
+		for (int _i = 1; _i < MAX_MSG_INSTANCES; _i++) {
 			messages[_i] = Instantiate(message) as exSpriteFont;
 			messages[_i].enabled = false;
 		}
@@ -658,7 +658,7 @@ public class Main : MonoBehaviour {
 						stoneMatrix[_pos].scaleUp = 3;
 						GameObject _auxObj =(GameObject)Instantiate(particlePrefab);
 						_auxObj.transform.parent = stoneZoom.parent;
-						_auxObj.transform.localPosition = new Vector3(_px*stoneShiftX, _py*-stoneShiftY+(stoneShiftY*0),-30);
+						_auxObj.transform.localPosition = new Vector3(_px*stoneShiftX, _py*-stoneShiftY,-30);
 						_auxObj.SetActive(true);
 					} else {
 						stoneMatrix[_pos].trans.localScale = Vector3.Lerp(stoneMatrix[_pos].trans.localScale, Vector3.zero, 9f * Time.smoothDeltaTime);
@@ -752,7 +752,7 @@ public class Main : MonoBehaviour {
 						// CheckMatch codes map to the triple that holds this cell: 1 two to the
 						// left, 2 two to the right, 3 two above, 4 two below, 5 left and right, 6
 						// above and below.
-						int _match = CheckMatch((int)_pos);
+						int _match = CheckMatch(_pos);
 						switch (_match) {
 						case 1: CheckNewStoneInMatch(matrix, _pos, _pos-1, _pos-2); break;
 						case 2: CheckNewStoneInMatch(matrix, _pos, _pos+1, _pos+2); break;
@@ -804,7 +804,7 @@ public class Main : MonoBehaviour {
 							Transform _trans = _spriteFont.transform;
 							_trans.parent = stoneZoom.parent;
 							_trans.localPosition = new Vector3(_center.x,_center.y-10,-30);
-							_trans.localScale = new Vector3(0.24000001f,0.24000001f,1);
+							_trans.localScale = new Vector3(0.24f,0.24f,1);
 						
 							_spriteFont.text = "Combo x2";
 							
@@ -823,7 +823,7 @@ public class Main : MonoBehaviour {
 					Transform _trans2 = _spriteFont2.transform;
 					_trans2.parent = stoneZoom.parent;
 					_trans2.localPosition = new Vector3(_center.x,_center.y,-30);
-					_trans2.localScale = new Vector3(0.24000001f,0.24000001f,1);
+					_trans2.localScale = new Vector3(0.24f,0.24f,1);
 
 					/* Points */
 					switch (_match.count) {
@@ -951,7 +951,7 @@ public class Main : MonoBehaviour {
 		// Pointer hit test. A stone counts when the pointer lies within half a cell of its slot
 		// and it is not moving, falling or in a break state (scaleUp > 2). z of -20 draws the
 		// hovered stone in front.
-		float _posPressed = -1;
+		int _posPressed = -1;
 		
 		Vector2 pos = (Vector2) Camera.main.ScreenToWorldPoint(Input.mousePosition) - (Vector2) first.position;
         for (int _py = 0; _py < 8; _py++) {
@@ -973,17 +973,17 @@ public class Main : MonoBehaviour {
 			
 			PlaySFX(stoneSelected);
 			
-			pos = stoneMatrix[(int)_posPressed].trans.localPosition;
-			stoneZoomSprite.frameNumber = stoneMatrix[(int)_posPressed].sprite.frameNumber;
+			pos = stoneMatrix[_posPressed].trans.localPosition;
+			stoneZoomSprite.frameNumber = stoneMatrix[_posPressed].sprite.frameNumber;
 			// A second click on a horizontal or vertical neighbour of the selected cell tries a
 			// swap. Any other click moves the selection.
-			if (stoneOverlayNumber != -1 && ((_posPressed == stoneOverlayNumber+1 || _posPressed == stoneOverlayNumber-1) && (int)_posPressed / 8 == stoneOverlayNumber / 8 || _posPressed == stoneOverlayNumber+8 || _posPressed == stoneOverlayNumber-8)) {
+			if (stoneOverlayNumber != -1 && ((_posPressed == stoneOverlayNumber+1 || _posPressed == stoneOverlayNumber-1) && _posPressed / 8 == stoneOverlayNumber / 8 || _posPressed == stoneOverlayNumber+8 || _posPressed == stoneOverlayNumber-8)) {
 				// The swap is made in the matrix first so CheckMatch sees the new colours. The
 				// pressed cell is tested first, then the selected one; userMatchPos marks which
 				// group counts as the player's own match.
-				SwapStones(stoneOverlayNumber, (int)_posPressed);
+				SwapStones(stoneOverlayNumber, _posPressed);
 
-				int _pos = CheckMatch((int)_posPressed);
+				int _pos = CheckMatch(_posPressed);
 				if (_pos == 0)
 				{
 					_pos = CheckMatch(stoneOverlayNumber);
@@ -994,17 +994,17 @@ public class Main : MonoBehaviour {
 				}
 				else
 				{
-					userMatchPos = (int)_posPressed;
+					userMatchPos = _posPressed;
 				}
 				
 				// No match: the swap is undone and the pressed stone becomes the new selection.
 				if (_pos == 0) {
-					SwapStones(stoneOverlayNumber, (int)_posPressed);
+					SwapStones(stoneOverlayNumber, _posPressed);
 					
 					stoneOverlay.localPosition = new Vector3(pos.x, pos.y, -30);
-					stoneOverlay.localScale = stoneMatrix[(int)_posPressed].trans.localScale;
+					stoneOverlay.localScale = stoneMatrix[_posPressed].trans.localScale;
                     stoneOverlaySprite.frameNumber = stoneZoomSprite.frameNumber;
-					stoneOverlayNumber = (int)_posPressed;
+					stoneOverlayNumber = _posPressed;
 				} else {
 					
 					// A successful swap costs one move. At zero the level ends, or the game ends
@@ -1034,7 +1034,7 @@ public class Main : MonoBehaviour {
 					// Both stones already sit in their new cells, so updatePosition slides each
 					// one from its old position to its new slot.
 					stoneMatrix[stoneOverlayNumber].updatePosition = true;
-					stoneMatrix[(int)_posPressed].updatePosition = true;
+					stoneMatrix[_posPressed].updatePosition = true;
 					
 					stoneOverlayNumber = -1;
 					stoneOverlay.localPosition = new Vector3(-50,-50,-50);
@@ -1044,9 +1044,9 @@ public class Main : MonoBehaviour {
 			} else {
 				
 				stoneOverlay.localPosition = new Vector3(pos.x, pos.y, -30);
-				stoneOverlay.localScale = stoneMatrix[(int)_posPressed].trans.localScale;
+				stoneOverlay.localScale = stoneMatrix[_posPressed].trans.localScale;
                 stoneOverlaySprite.frameNumber = stoneZoomSprite.frameNumber;
-				stoneOverlayNumber = (int)_posPressed;
+				stoneOverlayNumber = _posPressed;
 			}
 			
 		}
@@ -1080,7 +1080,7 @@ public class Main : MonoBehaviour {
 			exSpriteFont _spriteFont2 = GetNextMessage();
 			Transform _trans2 = _spriteFont2.transform;
 			_trans2.parent = transform;
-			_trans2.localPosition = new Vector3(0.72f,-7.5000005f,20);
+			_trans2.localPosition = new Vector3(0.72f,-7.5f,20);
 
 			if (barScale < 0.3f) {
 				score += 300;
@@ -1148,13 +1148,11 @@ public class Main : MonoBehaviour {
 		spriteFont.enabled = true;
 		
 		float _lerp = 0;
-		float _dampa = 1;
 		
 		Color _color = spriteFont.topColor; _color.a = 1; spriteFont.topColor = _color;
 		_color = spriteFont.botColor; _color.a = 1; spriteFont.botColor = _color;
 		_color = spriteFont.outlineColor; _color.a = 1; spriteFont.outlineColor = _color;
 		
-		_lerp = 0;
 		// damp and scale are cut to 70% and 40%, so Vector3(2,2,1) from Countdown ends near 0.8.
 		damp *= 0.7f;
 		scale *= 0.4f;
@@ -1166,7 +1164,7 @@ public class Main : MonoBehaviour {
 			_lerp += 0.5f * damp * Time.smoothDeltaTime;
 			
 			yield return false;
-		} while (_lerp < 0.1f * _dampa);
+		} while (_lerp < 0.1f);
 		
 		float _lerp2 = 0;
 		do {
@@ -1187,7 +1185,7 @@ public class Main : MonoBehaviour {
 			_lerp += 0.5f * damp * Time.smoothDeltaTime;
 			_lerp2 += 0.5f * damp * Time.smoothDeltaTime;
 			yield return false;
-		} while (_lerp2 < 0.1f * _dampa);
+		} while (_lerp2 < 0.1f);
 		
 		spriteFont.enabled = false;
 	}
@@ -1222,9 +1220,9 @@ public class Main : MonoBehaviour {
 			_auxMatch = new MatchStones();
 		}
 		
-		_auxMatch.AddNewStone(pos1, stoneMatrix[(int)pos1].trans.localPosition);
-		_auxMatch.AddNewStone(pos2, stoneMatrix[(int)pos2].trans.localPosition);
-		_auxMatch.AddNewStone(pos3, stoneMatrix[(int)pos3].trans.localPosition);
+		_auxMatch.AddNewStone(pos1, stoneMatrix[pos1].trans.localPosition);
+		_auxMatch.AddNewStone(pos2, stoneMatrix[pos2].trans.localPosition);
+		_auxMatch.AddNewStone(pos3, stoneMatrix[pos3].trans.localPosition);
 		matrix[pos1] = _auxMatch;
 		matrix[pos2] = _auxMatch;
 		matrix[pos3] = _auxMatch;

@@ -13,7 +13,7 @@ public class TouchControl : MonoBehaviour {
 	void Awake () {
 		// Invisible kinematic cubes act as touch colliders; kinematic keeps physics from moving
 		// them.
-		touch = ((Transform) GameObject.CreatePrimitive(PrimitiveType.Cube).transform);
+		touch = GameObject.CreatePrimitive(PrimitiveType.Cube).transform;
 		touch.gameObject.AddComponent(typeof(Rigidbody));
 		touch.rigidbody.useGravity = false;
 		touch.rigidbody.isKinematic = true;
@@ -23,7 +23,7 @@ public class TouchControl : MonoBehaviour {
 		touch.localScale = boxScale;
 		touch.name = "Touch";
 		
-		touch2 = ((Transform) GameObject.CreatePrimitive(PrimitiveType.Cube).transform);
+		touch2 = GameObject.CreatePrimitive(PrimitiveType.Cube).transform;
 		touch2.gameObject.AddComponent(typeof(Rigidbody));
 		touch2.rigidbody.useGravity = false;
 		touch2.rigidbody.isKinematic = true;

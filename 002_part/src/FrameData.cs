@@ -151,12 +151,12 @@ public class FrameData : IComparable
 	/// </summary>
 	public void DestroyData ()
 	{
-		if ((bool)rendererMesh)
+		if (rendererMesh)
 		{
 			rendererMesh.Clear();
 		}
 		
-		if ((bool)colliderMesh)
+		if (colliderMesh)
 		{
 			colliderMesh.Clear();
 		}

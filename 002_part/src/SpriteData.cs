@@ -337,7 +337,7 @@ public class SpriteData : MonoBehaviour {
 			}
 		} else {
 			// Track meshes changes
-			bool changes = frameNumber != sFrameNumber ? true : false;
+			bool changes = frameNumber != sFrameNumber;
 			// Sets new frame data
 			sFrameNumber = frameNumber;
 			sFrameName = frameName;
