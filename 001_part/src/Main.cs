@@ -165,11 +165,11 @@ public class Main : MonoBehaviour {
 		stoneZoom.name = "StoneZoom";
 		stoneZoom.parent = transform;
 		stoneZoom.position = first.position;
-		MeshRenderer _stoneZoomMesh = (MeshRenderer)stoneZoom.GetComponentInChildren(typeof(MeshRenderer));
+		MeshRenderer _stoneRenderer = (MeshRenderer)stoneZoom.GetComponentInChildren(typeof(MeshRenderer));
 		stoneZoomMaterial = (Material)Instantiate(stoneOverlayMaterial);
-		_stoneZoomMesh.sharedMaterial = stoneZoomMaterial;
+		_stoneRenderer.sharedMaterial = stoneZoomMaterial;
 		stoneZoomSprite = (SpriteData)stoneZoom.GetComponent(typeof(SpriteData));
-		stoneZoom = _stoneZoomMesh.transform;
+		stoneZoom = _stoneRenderer.transform;
 		stoneZoom.localPosition = new Vector3(-50,-50,-50);
 		
 		stoneOverlayNumber = -1;
@@ -179,12 +179,12 @@ public class Main : MonoBehaviour {
 		stoneOverlay.parent = transform;
 		stoneOverlay.position = first.position;
 		stoneOverlaySprite = (SpriteData)stoneOverlay.GetComponent(typeof(SpriteData));
-		_stoneZoomMesh = (MeshRenderer)stoneOverlay.GetComponentInChildren(typeof(MeshRenderer));
-		_stoneZoomMesh.sharedMaterial = stoneOverlayMaterial;
-        stoneOverlay = _stoneZoomMesh.transform;
+		_stoneRenderer = (MeshRenderer)stoneOverlay.GetComponentInChildren(typeof(MeshRenderer));
+		_stoneRenderer.sharedMaterial = stoneOverlayMaterial;
+        stoneOverlay = _stoneRenderer.transform;
 		stoneOverlay.localPosition = new Vector3(-50,-50,-50);
 
-		_stoneZoomMesh = null;
+		_stoneRenderer = null;
 
 		// The subscription is to a static event, so OnDestroy removes it; otherwise a later alert
 		// would call back into a destroyed scene object.

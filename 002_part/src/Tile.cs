@@ -269,7 +269,7 @@ public class Tile : Object2D
 			if (b.deformY) deformY = 1;
 		}
 		
-		Vector3[] deform = new Vector3[(tWidth + 1) * (tHeight + 1)];
+		Vector3[] vertices = new Vector3[(tWidth + 1) * (tHeight + 1)];
 		int c = 0;
 		float wX = tWidth;
 		float hY = tHeight;
@@ -288,10 +288,10 @@ public class Tile : Object2D
 				float y = ((row / hY) - (_deform[c].y * deformY)) * s.y - h.y;
 
 				// Assigning results to verticles array
-				deform[tMatrix[c]] = new Vector3(x * 200, y * 200, 0f);
+				vertices[tMatrix[c]] = new Vector3(x * 200, y * 200, 0f);
 				c++;
 			}
 		}
-		return deform;
+		return vertices;
 	}
 }
